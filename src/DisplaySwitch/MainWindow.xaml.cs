@@ -300,7 +300,6 @@ namespace DisplaySwitch
                 {
                     radioMode2.IsChecked = true;
                     radioMode2.Content = radioMode2.Content + UITextIni.IniReadValue(OSLang, "Main.ModeRemark");
-                    richMsg.AppendText (UITextIni.IniReadValue(OSLang, "Main.MsgBoth") );
                     dTargetMode = DisplayMode_OPTIMUS;
                 }
 
