@@ -7,7 +7,6 @@
  * the key is missing, and the result cut to nSize - 1 characters and NUL-ended.
  */
 #include <stdio.h>
-#include <stdlib.h>
 #include <string.h>
 #include <ctype.h>
 #include <stdint.h>
