@@ -472,7 +472,7 @@ namespace DisplaySwitch
             string strMonitor = System.Environment.GetEnvironmentVariable("ProgramFiles") + EXE_GPUSTATUSMONITOR;
             // The Run value starts the sender executable with the monitor path and flags as its
             // arguments. The close handler later checks this value for /keep.
-            string strArgument = "BriveriaSender.exe " + strMonitor;
+            string strArgument = "BriveriaSender.exe \"" + strMonitor + "\"";
 
             if (IsKeepMode)
                 strArgument += " /keep";

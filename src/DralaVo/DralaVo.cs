@@ -85,8 +85,9 @@ namespace DralaVo
             {
                 // Other exception types from the query, such as access failures that are not
                 // ManagementException, are not caught and reach the caller.
-                Searcher = new ManagementObjectSearcher(@"root\WMI", "SELECT * FROM BRIVERIAManagement");
-                foreach (ManagementObject SearcherInstance in Searcher.Get())
+                using (Searcher = new ManagementObjectSearcher(@"root\WMI", "SELECT * FROM BRIVERIAManagement"))
+                using (ManagementObjectCollection Results = Searcher.Get())
+                foreach (ManagementObject SearcherInstance in Results)
                 {
                     return SearcherInstance["InstanceName"].ToString();
                 }
