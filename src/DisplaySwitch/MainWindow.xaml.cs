@@ -124,11 +124,10 @@ namespace DisplaySwitch
             DralaVo.BriveriaManagement amBIOSSet01 = new DralaVo.BriveriaManagement();
 
             // The query here and the write in SetDisplayMode use the same device id.
-            uint ctrl_param = 0x00090013;
             uint retval = 0x0;
             uint value = 0x0;
 
-            amBIOSSet01.MethodDSTS(ctrl_param, ref retval);
+            amBIOSSet01.MethodDSTS(DralaVo.BriveriaManagement.DEVICE_ID_GPU, ref retval);
 
             // Bit 16 of the DSTS result is the support flag. For example, 0x00010003 & 0x00010000
             // >> 16 gives 1, which means supported.
@@ -165,8 +164,7 @@ namespace DisplaySwitch
             }
 
             DralaVo.BriveriaManagement amBIOSSet02 = new DralaVo.BriveriaManagement();
-            uint dev_id = 0x00090013;            
-            amBIOSSet02.MethodDEVS(dev_id, ctrl_param);
+            amBIOSSet02.MethodDEVS(DralaVo.BriveriaManagement.DEVICE_ID_GPU, ctrl_param);
 
             if (IsDebugMode)
             {
@@ -178,10 +176,9 @@ namespace DisplaySwitch
         {
             DralaVo.BriveriaManagement amBIOSGet01 = new DralaVo.BriveriaManagement();
 
-            uint ctrl_param = 0x00090013;
             uint retval = 0x0;
 
-            amBIOSGet01.MethodDSTS(ctrl_param, ref retval);
+            amBIOSGet01.MethodDSTS(DralaVo.BriveriaManagement.DEVICE_ID_GPU, ref retval);
             // Only bits 1:0 hold the mode. For example, 0x00010002 & 0x03 gives 2, which is
             // discrete.
             retval &= 0x03;
@@ -193,13 +190,13 @@ namespace DisplaySwitch
 
             switch (retval)
             {
-                case 0x01:
+                case DisplayMode_IGD:
                     return DisplayMode_IGD;
 
-                case 0x02:
+                case DisplayMode_DIS:
                     return DisplayMode_DIS;
 
-                case 0x03:
+                case DisplayMode_OPTIMUS:
                     return DisplayMode_OPTIMUS;
 
                 default:
