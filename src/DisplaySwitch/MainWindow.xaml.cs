@@ -54,7 +54,7 @@ namespace DisplaySwitch
             {
                 for( int i=1 ; i<cmds.GetLength(0) ; i++)
                 {
-                    paras[i-1] = cmds[i]. ToString();
+                    paras[i-1] = cmds[i];
 
                     if ( paras[i-1].CompareTo("/debug") == 0) { IsDebugMode = true; } 
                 }

@@ -40,8 +40,7 @@ namespace Ini
             // each ended by NUL, with one more NUL after the last. Splitting on NUL gives the
             // names followed by trailing entries.
             GetPrivateProfileString(null, null, null, sectionsStrs, MAX_BUFFER, iniFile); //读[section]取出来的是字符串，可能读取到最后，最后会读到两个空，这样它就读不到[]里的字符串了。所以读的时候以'\0'读取。
-            string strsTmp = sectionsStrs;
-            List<string> sectionsVec = new List<string>(strsTmp.Split('\0'));
+            List<string> sectionsVec = new List<string>(sectionsStrs.Split('\0'));
             // Removes the two entries that follow the last name after the split.
             sectionsVec.RemoveRange(sectionsVec.Count - 2, 2);//delete list member:"" and ""
             return sectionsVec;
@@ -59,7 +58,6 @@ namespace Ini
             // With a null key, the API lists every key of the section, NUL-separated, in the same
             // layout as the section list.
             GetPrivateProfileString(category, null, null, keyStrs, MAX_BUFFER, iniFile); //读[section]取出来的是字符串，可能读取到最后，最后会读到两个空，这样它就读不到[]里的字符串了。所以读的时候以'\0'读取。
-            string strsTmp = keyStrs;
             List<string> stepVec = new List<string>(keyStrs.Split('\0'));
             stepVec.RemoveRange(stepVec.Count - 2, 2);//delete list member:"" and ""
             return stepVec;
@@ -89,8 +87,7 @@ namespace Ini
             // The ENG value is the default for the language lookup, so a key missing from the
             // language section shows the English text. If ENG lacks it too, the result is empty.
             string strDefaultValue = IniFile.GetIniFileString(path, "ENG", Key, "");
-            string strValue = IniFile.GetIniFileString(path, SectionName, Key, strDefaultValue);
-            return strValue;
+            return IniFile.GetIniFileString(path, SectionName, Key, strDefaultValue);
         }
 
         /// <summary>
