@@ -121,13 +121,13 @@ namespace DisplaySwitch
 
         private bool IsSupportGraphicsSwitch()
         {
-            DralaVo.BriveriaManagement amBIOSSet01 = new DralaVo.BriveriaManagement();
+            DralaVo.BriveriaManagement amBIOSGet = new DralaVo.BriveriaManagement();
 
             // The query here and the write in SetDisplayMode use the same device id.
             uint retval = 0x0;
             uint value = 0x0;
 
-            amBIOSSet01.MethodDSTS(DralaVo.BriveriaManagement.DEVICE_ID_GPU, ref retval);
+            amBIOSGet.MethodDSTS(DralaVo.BriveriaManagement.DEVICE_ID_GPU, ref retval);
 
             // Bit 16 of the DSTS result is the support flag. For example, 0x00010003 & 0x00010000
             // >> 16 gives 1, which means supported.
@@ -163,8 +163,8 @@ namespace DisplaySwitch
                 default: ctrl_param = 0x00c000; break;
             }
 
-            DralaVo.BriveriaManagement amBIOSSet02 = new DralaVo.BriveriaManagement();
-            amBIOSSet02.MethodDEVS(DralaVo.BriveriaManagement.DEVICE_ID_GPU, ctrl_param);
+            DralaVo.BriveriaManagement amBIOSSet = new DralaVo.BriveriaManagement();
+            amBIOSSet.MethodDEVS(DralaVo.BriveriaManagement.DEVICE_ID_GPU, ctrl_param);
 
             if (IsDebugMode)
             {
@@ -174,11 +174,11 @@ namespace DisplaySwitch
 
         private uint GetCurrentDisplayMode()
         {
-            DralaVo.BriveriaManagement amBIOSGet01 = new DralaVo.BriveriaManagement();
+            DralaVo.BriveriaManagement amBIOSGet = new DralaVo.BriveriaManagement();
 
             uint retval = 0x0;
 
-            amBIOSGet01.MethodDSTS(DralaVo.BriveriaManagement.DEVICE_ID_GPU, ref retval);
+            amBIOSGet.MethodDSTS(DralaVo.BriveriaManagement.DEVICE_ID_GPU, ref retval);
             // Only bits 1:0 hold the mode. For example, 0x00010002 & 0x03 gives 2, which is
             // discrete.
             retval &= 0x03;

@@ -58,9 +58,9 @@ namespace Ini
             // With a null key, the API lists every key of the section, NUL-separated, in the same
             // layout as the section list.
             GetPrivateProfileString(category, null, null, keyStrs, MAX_BUFFER, iniFile); //读[section]取出来的是字符串，可能读取到最后，最后会读到两个空，这样它就读不到[]里的字符串了。所以读的时候以'\0'读取。
-            List<string> stepVec = new List<string>(keyStrs.Split('\0'));
-            stepVec.RemoveRange(stepVec.Count - 2, 2);//delete list member:"" and ""
-            return stepVec;
+            List<string> keysVec = new List<string>(keyStrs.Split('\0'));
+            keysVec.RemoveRange(keysVec.Count - 2, 2);//delete list member:"" and ""
+            return keysVec;
         }
 
         /// <param name="iniFile">Ini文件名称</param>
@@ -72,11 +72,11 @@ namespace Ini
             // The API truncates values longer than the buffer, which holds 1 K characters
             // including the terminator.
             int MAX_BUFFER = 1 * 1024;
-            string sectionsStrs = new String(' ', MAX_BUFFER); //Creat a string buffer
-            GetPrivateProfileString(category, key, defaultValue, sectionsStrs, MAX_BUFFER, iniFile);
+            string valueStrs = new String(' ', MAX_BUFFER); //Creat a string buffer
+            GetPrivateProfileString(category, key, defaultValue, valueStrs, MAX_BUFFER, iniFile);
             // The buffer starts filled with spaces, so everything after the first NUL is filler
             // and is dropped.
-            return sectionsStrs.Split('\0')[0];
+            return valueStrs.Split('\0')[0];
         }
 
         /// <summary>  
